@@ -22,7 +22,8 @@ public static class Program
         bool portals = script == "Portals";
         int n = -1;
         List<Vector2> points = new List<Vector2>();
-        bool read = args.Length > (portals ? 2 : 1)
+        bool read = (portals || script == "PlaceTargetWithMouse" || Scenes.TerrainScripts.Contains(script))
+            && args.Length > (portals ? 2 : 1)
             && (!portals || int.TryParse(args[args.Length - 1], out n))
             && args.Skip(1).Take(args.Length - (portals ? 2 : 1)).All(a => Point(a, points));
         if (!read || (portals && (n < 0 || n >= points.Count)))
@@ -34,13 +35,8 @@ public static class Program
             RunPortals(points, n);
         else if (script == "PlaceTargetWithMouse")
             RunPlaceTarget(points);
-        else if (Scenes.TerrainScripts.Contains(script))
-            RunTerrain(script, points);
         else
-        {
-            Console.Error.WriteLine(Usage);
-            return 2;
-        }
+            RunTerrain(script, points);
         return 0;
     }
 
@@ -68,12 +64,12 @@ public static class Program
             if (script != "EndlessTerrain_008")
                 continue;
             Transform[] parts = tiles.SelectMany(t => t.Cast<Transform>()).ToArray();
-            Transform light = parts.FirstOrDefault(p => p.GetComponent<Light>() != null);
-            Console.WriteLine("  lights " + parts.Count(p => p.GetComponent<Light>() != null) + ", ceilings " + parts.Count(p => p.gameObject.name == "Pillar_cave(Clone)")
+            Light[] lights = parts.Select(p => p.GetComponent<Light>()).Where(l => l != null).ToArray();
+            Console.WriteLine("  lights " + lights.Length + ", ceilings " + parts.Count(p => p.gameObject.name == "Pillar_cave(Clone)")
                 + ", clear flags " + GameObject.Find("Camera").GetComponent<Camera>().clearFlags);
-            if (light != null)
-                Console.WriteLine("  light colour " + light.GetComponent<Light>().color + ", its pillar's emission "
-                    + light.parent.GetChild(0).GetComponent<Renderer>().material.GetColor("_EmissionColor"));
+            if (lights.Length > 0)
+                Console.WriteLine("  light colour " + lights[0].color + ", its pillar's emission "
+                    + lights[0].transform.parent.GetChild(0).GetComponent<Renderer>().material.GetColor("_EmissionColor"));
         }
     }
 
@@ -89,8 +85,7 @@ public static class Program
         Console.WriteLine("  player " + player.position);
         Scenes.Frames(15, KeyCode.Return);
         Console.WriteLine("Return:");
-        foreach (Transform portal in portals)
-            Console.WriteLine("  portal " + portal.position + " label scale " + portal.GetChild(0).localScale);
+        PrintRing(portals);
         Scenes.Aim(null);
         Scenes.Frames(15, KeyCode.Return);
         Console.WriteLine("Return at the sky: ring open " + GameObject.Find("Portals").GetComponent<PortalSetMenu>().inMenu);
@@ -98,6 +93,11 @@ public static class Program
         Scenes.Frames(15, KeyCode.Return);
         Console.WriteLine("Return at portal " + n + ":");
         Console.WriteLine("  player " + player.position);
+        PrintRing(portals);
+    }
+
+    static void PrintRing(Transform[] portals)
+    {
         foreach (Transform portal in portals)
             Console.WriteLine("  portal " + portal.position + " label scale " + portal.GetChild(0).localScale);
     }
