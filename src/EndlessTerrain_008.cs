@@ -200,8 +200,7 @@ public class EndlessTerrain_008 : MonoBehaviour {
                 pointLight = Instantiate(Resources.Load("Light")) as GameObject;
                 // Parented to the floor so it toggles with the chunk's SetActive.
                 pointLight.transform.parent = floor.transform;
-                Light pointLight_ = pointLight.GetComponent<Light>();
-		        pointLight_.color = Color.HSVToRGB(buildingHue, 1, 1);
+                pointLight.GetComponent<Light>().color = Color.HSVToRGB(buildingHue, 1, 1);
                 lightsBuildingSlow.x = lightsBuildingSlow.x*getNoise(current, lightsBuildingPeriod);
                 Vector3 type5 = Vector3.Lerp(lightsBuildingSlow, lightsBuildingHigh, getNoise(current, lightsBuildingPeriod));
                 // Raises height_ by the building layer; the floor is moved up by this amount at
