@@ -122,8 +122,7 @@ public class PillarGenerator : MonoBehaviour
         public void SetNoise()
         {
             Vector3 pos = floor.transform.position;
-            float temp = getNoise(pos, ceiling);
-            floor.transform.position = new Vector3(pos.x, pos.y + temp, pos.z);
+            floor.transform.position = new Vector3(pos.x, pos.y + getNoise(pos, ceiling), pos.z);
             // Replaces the uniform scale set in the constructor: height becomes 100 while the
             // footprint stays one cell.
             floor.transform.localScale = new Vector3(size, 100 , size);
@@ -134,15 +133,14 @@ public class PillarGenerator : MonoBehaviour
             float rx = current.x / type.x;
             float rz = current.z / type.x;
             float noise = Mathf.PerlinNoise(rx, rz);
-            float o_n = noise;
             // Logistic curve centred on noise 0.5. With z = 1000 it acts as a step: noise 0.4
             // gives about 0, noise 0.6 gives about 1. Pow overflowing to infinity still yields 0,
             // not NaN.
             if (type.z != 0)
-                o_n = 1 / (1 + Mathf.Pow(e, type.z - (2 * type.z * noise)));
+                noise = 1 / (1 + Mathf.Pow(e, type.z - (2 * type.z * noise)));
 
             // Scaled by type.y, so with ceiling each tile ends up raised by about 0 or about 100.
-            noise = o_n * type.y;
+            noise *= type.y;
             return noise;
         }
         public void UpdateTerrainChunk()

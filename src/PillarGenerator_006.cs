@@ -118,8 +118,7 @@ public class PillarGenerator_006 : MonoBehaviour
         public void SetNoise()
         {
             Vector3 pos = floor.transform.position;
-            float temp = getNoise(pos, ceiling);
-            floor.transform.position = new Vector3(pos.x, pos.y + temp, pos.z);
+            floor.transform.position = new Vector3(pos.x, pos.y + getNoise(pos, ceiling), pos.z);
             // Height becomes 100 while the footprint stays 4 x 4.
             floor.transform.localScale = new Vector3(size, 100 , size);
         }
@@ -129,13 +128,12 @@ public class PillarGenerator_006 : MonoBehaviour
             float rx = current.x / type.x;
             float rz = current.z / type.x;
             float noise = Mathf.PerlinNoise(rx, rz);
-            float o_n = noise;
             // Logistic step centred on noise 0.5. With z = 1000 the result is about 0 or about 1,
             // and overflow to infinity still gives 0.
             if (type.z != 0)
-                o_n = 1 / (1 + Mathf.Pow(e, type.z - (2 * type.z * noise)));
+                noise = 1 / (1 + Mathf.Pow(e, type.z - (2 * type.z * noise)));
 
-            noise = o_n * type.y;
+            noise *= type.y;
             return noise;
         }
         public void UpdateTerrainChunk()
