@@ -21,13 +21,11 @@ public class PortalSetMenu : MonoBehaviour
     void Update()
     {
         if(menu){
-            int total = transform.childCount;
             int currentN=0;
             int currentY=0;
             // 12 portals per ring; every 12th child starts the next row, which inMenu places one
             // unit higher.
             int xN = 12;
-            int yN=2;
             foreach (Transform child in transform){
                 child.gameObject.transform.GetComponent<SetPortalVisible>().inMenu(currentN,currentY);
                 currentN++;
