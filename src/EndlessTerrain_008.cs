@@ -196,7 +196,7 @@ public class EndlessTerrain_008 : MonoBehaviour {
             int buildingDensity = (int) getNoise (current, type4);
             // A light needs a high lights sample and both coordinates within 0.5 above a multiple
             // of buildingDensity, e.g. x = 10 with density 5 passes.
-            if (buildingThreshold > ligthThreshold && current.x%buildingDensity<0.5 && current.z%buildingDensity<0.5) {
+            if (buildingThreshold > ligthThreshold && (current.x%buildingDensity+buildingDensity)%buildingDensity<0.5 && (current.z%buildingDensity+buildingDensity)%buildingDensity<0.5) {
                 pointLight = Instantiate(Resources.Load("Light")) as GameObject;
                 // Parented to the floor so it toggles with the chunk's SetActive.
                 pointLight.transform.parent = floor.transform;

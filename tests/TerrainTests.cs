@@ -58,7 +58,7 @@ public class TerrainTests
     {
         GameObject spawner = Scenes.Terrain("EndlessTerrain_008");
         EndlessTerrain_008 terrain = spawner.GetComponent<EndlessTerrain_008>();
-        GameObject.Find("Viewer").transform.position = new Vector3(0, 0, -120);
+        GameObject.Find("Viewer").transform.position = new Vector3(-500, 0, -50);
         Scenes.Frames(1);
         Assert.Equal(CameraClearFlags.SolidColor, terrain.cam.clearFlags);
         IDictionary chunks = (IDictionary)typeof(EndlessTerrain_008).GetField("terrainChunkDictionary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(terrain);
@@ -73,7 +73,7 @@ public class TerrainTests
             float sample = noise.getNoise(at, Vector3.Lerp(lightsSlow, terrain.lightsHigh, period));
             int density = (int)noise.getNoise(at, Vector3.Lerp(terrain.lightsDensitySlow, terrain.lightsDensityHigh, noise.getNoise(at, terrain.lightsDensityPeriod)));
             Light light = pillar.Cast<Transform>().Select(c => c.GetComponent<Light>()).FirstOrDefault(l => l != null);
-            Assert.Equal(sample > terrain.ligthThreshold && at.x % density < 0.5 && at.z % density < 0.5, light != null);
+            Assert.Equal(sample > terrain.ligthThreshold && (at.x % density + density) % density < 0.5 && (at.z % density + density) % density < 0.5, light != null);
             if (light != null)
             {
                 lights++;
