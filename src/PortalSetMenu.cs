@@ -43,6 +43,7 @@ public class PortalSetMenu : MonoBehaviour
             }
             inMenu=!inMenu;
             menu=false;
+            teleport=false;
         }
         if(original){
             foreach (Transform child in transform){

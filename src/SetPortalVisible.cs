@@ -59,7 +59,7 @@ public class SetPortalVisible : MonoBehaviour
 
         // lerp moves by dir each frame; with lerpTime 10 that is 0.1, so a full move takes 10
         // frames.
-        if(lerp>=0 && lerp<1){
+        if(lerp>=0 && lerp<=1){
             lerp+=dir;
         }
         // Clamp to the 0..1 range.
@@ -67,7 +67,7 @@ public class SetPortalVisible : MonoBehaviour
             lerp=0;
         if(lerp>=1)
             lerp=1;
-        transform.localPosition = Vector3.Lerp(originalPos,newPos,lerp);
+        transform.localPosition = Vector3.Lerp(transform.localPosition,newPos,lerp);
     }
 
     public void inMenu(int x,int y){
@@ -86,7 +86,7 @@ public class SetPortalVisible : MonoBehaviour
     }
 
     public void inOriginal(){
-        newPos=originalPos;
+        newPos=transform.localPosition;
         dir=-1/lerpTime;
         lerp=1;
     }

@@ -29,25 +29,30 @@ public class PortalTests
     public void PortalsSettleOnTheGroundAndCarryThePlayerThere()
     {
         Transform[] portals = Settled(new Vector2(2, 3), new Vector2(300, 300));
-        Assert.Equal(GroundTop(portals[0].position) + 1, portals[0].position.y, 3);
-        Assert.Equal(portals[0].position.ToString(), Player.position.ToString());
+        Vector3 home = portals[0].GetComponent<SetPortalVisible>().originalPos;
+        Assert.Equal(GroundTop(home) + 1, home.y, 3);
+        Assert.Equal(home.ToString(), Player.position.ToString());
         // No ground under the second: it keeps trying from where it is.
         Assert.False(portals[1].GetComponent<SetPortalPosition>().positionSet);
         Assert.Equal(1000, portals[1].position.y);
 
         Player.position = new Vector3(300, 0, 300);
         Scenes.Settle(50);
-        Assert.Equal(GroundTop(portals[1].position) + 1, portals[1].position.y, 3);
-        Assert.Equal(portals[1].position.ToString(), Player.position.ToString());
+        home = portals[1].GetComponent<SetPortalVisible>().originalPos;
+        Assert.Equal(GroundTop(home) + 1, home.y, 3);
+        Assert.Equal(home.ToString(), Player.position.ToString());
     }
 
     [Fact]
-    public void PortalsSpinAndShowOnlyNearThePlayer()
+    public void PortalsSpinBobAndShowOnlyNearThePlayer()
     {
         Transform[] portals = Settled(new Vector2(2, 3), new Vector2(300, 300));
         Quaternion before = portals[0].rotation;
+        float y = portals[0].position.y;
         Scenes.Frames(1);
         Assert.NotEqual(before, portals[0].rotation);
+        Assert.NotEqual(y, portals[0].position.y);
+        Assert.InRange(portals[0].position.y - portals[0].GetComponent<SetPortalVisible>().originalPos.y, -0.4f, 0.4f);
         Assert.Equal(0.4f, portals[0].localScale.x);
         Assert.Equal(0, portals[1].localScale.x);
     }
@@ -56,7 +61,7 @@ public class PortalTests
     public void ReturnOpensTheRingAndOnAPortalTeleportsThePlayer()
     {
         Transform[] portals = Settled(Spots);
-        Vector3[] settled = portals.Select(p => p.position).ToArray();
+        Vector3[] settled = portals.Select(p => p.GetComponent<SetPortalVisible>().originalPos).ToArray();
         PortalSetMenu menu = GameObject.Find("Portals").GetComponent<PortalSetMenu>();
         Vector3 start = Player.position;
         portals[0].GetComponent<SetPortalVisible>().teleport(settled[0]);
@@ -73,10 +78,21 @@ public class PortalTests
         Assert.True(menu.inMenu);
 
         Scenes.Aim(portals[1]);
-        Scenes.Frames(15, KeyCode.Return);
+        Scenes.Frames(5, KeyCode.Return);
+        // The portals glide home from the ring rather than jump.
+        Assert.InRange(Vector3.Distance(portals[0].position, settled[0]), 1, Vector3.Distance(start, settled[0]) - 1);
+        Scenes.Frames(10);
         Assert.False(menu.inMenu);
         Assert.Equal(settled[1].ToString(), Player.position.ToString());
-        Assert.Equal(settled.Select(p => p.ToString()), portals.Select(p => p.position.ToString()));
+        Assert.All(portals, p => Assert.InRange(Vector3.Distance(p.position, p.GetComponent<SetPortalVisible>().originalPos), 0, 0.4f));
+
+        // Opening and then closing the ring without a portal does not teleport again.
+        Player.position = start;
+        Scenes.Frames(15, KeyCode.Return);
+        menu.menu = true;
+        Scenes.Frames(15);
+        Assert.False(menu.inMenu);
+        Assert.Equal(start.ToString(), Player.position.ToString());
     }
 
     [Fact]
